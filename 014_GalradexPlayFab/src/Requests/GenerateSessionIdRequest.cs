@@ -1,0 +1,48 @@
+using System;
+using Galradex.Networking;
+using Galradex.Networking.Core;
+using Galradex.Rx;
+using System.Threading;
+using UnityEngine;
+
+namespace Galradex.PlayFab.Requests
+{
+	/// <summary>
+	/// Calls the appropriate CloudScript to generate a session id for transactions.
+	/// </summary>
+	public class GenerateSessionIdRequest : RequestBase<SimpleRequestResult>
+	{
+		[Serializable]
+		public class GenerateSessionIdRequestResult : CloudScriptRequestResult
+		{
+			public string SessionId;
+		}
+
+		public GenerateSessionIdRequest() : base(null)
+		{
+		}
+
+		public override IRequestBase<SimpleRequestResult> Init(IRequestInput input)
+		{
+			return this;
+		}
+
+		protected override void SubscribeCore(IObserver<SimpleRequestResult> observer, CancellationToken cancelToken)
+		{
+			IRequestBase<GenerateSessionIdRequestResult> request = new CloudScriptRequest<GenerateSessionIdRequestResult>("GenerateSessionId");
+			// The flags passed to RequestWrapper are kept as they are.
+			request = new RequestWrapper<GenerateSessionIdRequestResult>(request, false, true, true);
+			request.Init(new CloudScriptRequestInput());
+			// Only OnNext is handled, so an error from the wrapped request does not reach this
+			// observer.
+			request.Subscribe(result =>
+			{
+				//HACK Set the SessionId here
+				SessionData.SessionId = result.SessionId;
+				Debug.Log($"SessionId set to: {SessionData.SessionId} ({result.SessionId})");
+				observer.OnNext(new SimpleRequestResult());
+				observer.OnCompleted();
+			});
+		}
+	}
+}

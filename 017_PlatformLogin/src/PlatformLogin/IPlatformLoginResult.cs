@@ -1,0 +1,8 @@
+namespace PlatformLogin
+{
+    public interface IPlatformLoginResult
+    {
+        string UserId { get; }
+        string AutologinToken { get; }
+    }
+}
