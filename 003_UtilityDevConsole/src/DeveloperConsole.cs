@@ -675,6 +675,12 @@ namespace Utility.DevConsole
 
         protected static void Log(LogType type, string format, params object[] data)
         {
+            if (!Instance)
+                return;
+
+            // Plain log lines use the response colour; warnings, errors and exceptions the error colour.
+            Color color = (type == LogType.Log) ? Instance._FontSettings.ResponseColor : Instance._FontSettings.ErrorColor;
+            Instance.AddLine(color, format, data);
         }
 
         #region Helpers
@@ -783,6 +789,10 @@ namespace Utility.DevConsole
 
         public static void Register(ICommand command)
         {
+            if (__RegisteredCommands == null)
+                __RegisteredCommands = new List<ICommand>();
+
+            __RegisteredCommands.Add(command);
         }
 
         /// <summary>

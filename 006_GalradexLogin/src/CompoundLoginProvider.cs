@@ -1,6 +1,4 @@
 using System;
-using Galradex.DependencySystem;
-using Galradex.Enforcer;
 using Galradex.Networking.Core;
 using Galradex.Rx;
 

@@ -1,5 +1,4 @@
 using System;
-using Galradex.DependencySystem;
 
 namespace Galradex.Login
 {

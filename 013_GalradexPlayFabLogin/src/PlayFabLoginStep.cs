@@ -3,7 +3,6 @@ using System.Threading;
 using Galradex.Login;
 using Galradex.Networking.Core;
 using Galradex.PlayFab.Core;
-using Galradex.Verification;
 using PlayFab;
 using PlayFab.ClientModels;
 

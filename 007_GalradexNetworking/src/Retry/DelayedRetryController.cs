@@ -70,7 +70,7 @@ namespace Galradex.Networking.Retry
             m_stepToRaiseEvent = stepToRaiseEvent;
             // The loop runs every frame from construction onward and is cancelled only by the
             // finalizer.
-            m_loopCancel = ObservableFactory.FromCoroutine(DoRetryLoop).Subscribe();
+            m_loopCancel = ObservableFactory.FromCoroutine<object>(DoRetryLoop).Subscribe();
         }
 
         ~DelayedRetryController()

@@ -7,7 +7,6 @@ using Galradex.Networking;
 using Galradex.Networking.Core;
 using Galradex.Rx;
 
-using Dependency;
 
 namespace Galradex.Lansavia.Payment {
     /// <summary>

@@ -1,5 +1,4 @@
 using Galradex.Economy;
-using Galradex.Enforcer;
 using Galradex.Networking;
 using Galradex.Networking.Core;
 using PlayFab;
