@@ -1,6 +1,5 @@
 // Stand-in for the PlayFab SDK's callback-style APIs; the answers come from the in-memory title.
 using System;
-using PlayFab.AdminModels;
 using PlayFab.ClientModels;
 using PlayFab.EventsModels;
 
@@ -21,10 +20,5 @@ namespace PlayFab
     public static class PlayFabEventsAPI
     {
         public static void WriteTelemetryEvents(WriteEventsRequest request, Action<WriteEventsResponse> resultCallback, Action<PlayFabError> errorCallback, object customData = null) => throw new NotImplementedException();
-    }
-
-    public static class PlayFabAdminAPI
-    {
-        public static void SetTitleData(SetTitleDataRequest request, Action<SetTitleDataResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null) => throw new NotImplementedException();
     }
 }
