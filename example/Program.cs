@@ -29,6 +29,7 @@ static class Program
     {
         Application.dataPath = FindRoot();
         EngineHost.LoadScene(Scene.Build);
+        using var crossPromoServer = Scene.StartCrossPromo();
 
         var lines = new BlockingCollection<string>();
         new Thread(() =>
@@ -101,7 +102,7 @@ static class Program
             {
                 bool shown = go.activeInHierarchy;
                 if (s_panels.TryGetValue(go, out var was) ? was != shown : shown)
-                    Console.WriteLine("(" + go.name + (shown ? " shown)" : " hidden)"));
+                    Console.WriteLine("(" + go.name + (shown ? " shown" + (go.GetComponent<RawImage>()?.texture ? ", image " + ((RectTransform)go.transform).sizeDelta : "") + ")" : " hidden)"));
                 s_panels[go] = shown;
             }
             if (!go.activeInHierarchy || go.GetComponentInParent<TMP_InputField>() != null)

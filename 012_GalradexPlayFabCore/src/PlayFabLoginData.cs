@@ -12,5 +12,7 @@ namespace Galradex.PlayFab.Core
     {
         public static EntityKey Entity { get; set; }
         public static DateTimeOffset FirstLoginDate { get; set; }
+        public static string PlayFabId { get; set; }
+        public static string SessionTicket { get; set; }
     }
 }

@@ -53,6 +53,8 @@ namespace Galradex.PlayFab.Login
         CreateAccount = CreateAccount
       }, result =>
       {
+        // A disposed subscription ends the step as cancelled at either answer.
+        if (cancelToken.IsCancellationRequested) { observer.OnError(new OperationCanceledException(cancelToken)); return; }
         // Entity is set before the profile request, so it keeps the new value even if that request
         // fails.
         PlayFabLoginData.Entity = result.EntityToken.Entity;
@@ -61,6 +63,7 @@ namespace Galradex.PlayFab.Login
           InfoRequestParameters = m_getInfoParams
         }, getTDResult =>
         {
+          if (cancelToken.IsCancellationRequested) { observer.OnError(new OperationCanceledException(cancelToken)); return; }
           result.InfoResultPayload = getTDResult.InfoResultPayload;
 
 					// When the payload has no account info, the first-login date falls back to a

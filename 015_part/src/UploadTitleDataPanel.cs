@@ -1,5 +1,7 @@
 using System.Collections;
 using System.IO;
+using PlayFab;
+using PlayFab.AdminModels;
 using TMPro;
 using UnityEngine;
 
@@ -138,8 +140,26 @@ public class UploadTitleDataPanel : MonoBehaviour
         StartCoroutine(UploadTitleData(m_titleIdLive, m_keyLive));
     }
 
+    // Every file of the TitleData folder becomes one title data entry, its name without extension
+    // the key and its text the value; each upload waits for PlayFab's answer before the next.
     IEnumerator UploadTitleData(string titleId, string titleKey)
     {
-        yield break;
+        PlayFabSettings.TitleId = titleId;
+        PlayFabSettings.DeveloperSecretKey = titleKey;
+
+        foreach (string file in Directory.GetFiles(Application.dataPath + "/TitleData"))
+        {
+            string key = Path.GetFileNameWithoutExtension(file);
+            bool answered = false;
+
+            PlayFabAdminAPI.SetTitleData(new SetTitleDataRequest() { Key = key, Value = File.ReadAllText(file) },
+                result => { Debug.Log("Title data " + key + " uploaded to " + titleId); answered = true; },
+                error => { Debug.LogError("Title data " + key + " not uploaded to " + titleId + ": " + error.GenerateErrorReport()); answered = true; });
+
+            while (!answered)
+            {
+                yield return null;
+            }
+        }
     }
 }

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace Galradex.Actions
 {
-    public class InterActionScheduler
+    public class InterActionScheduler : ISystem
     {
         private static InterActionScheduler _instance;
 

@@ -314,6 +314,7 @@ namespace UnityEngine
         readonly Stack<IEnumerator> m_stack = new Stack<IEnumerator>();
         object m_wait;
         float m_waitUntil;
+        int m_frame = -1;
         internal bool m_done;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
@@ -338,8 +339,10 @@ namespace UnityEngine
 
         internal void Step()
         {
-            if (m_done || Waiting())
+            // Steps at most once a frame: a yield started in this frame resumes in the next.
+            if (m_done || m_frame == Time.frameCount || Waiting())
                 return;
+            m_frame = Time.frameCount;
             m_wait = null;
             while (m_stack.Count > 0)
             {

@@ -11,7 +11,7 @@ namespace Galradex.Lansavia.Core {
     }
 
     [Serializable]
-    public class LansaviaUserData : ILoginStepResult, IEquatable<LansaviaUserData>  {
+    public class LansaviaUserData : ILoginStepResult, IEquatable<LansaviaUserData>, IIdentifiable<String>  {
         public override String ToString ()
         {
             return String.Format ("({0}, {1}, {2}, {3}, {4})", this.Id, this.Nickname, this.LangCode, this.Grade, this.UserType);

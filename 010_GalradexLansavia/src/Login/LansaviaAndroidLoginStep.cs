@@ -14,6 +14,7 @@ namespace Galradex.Lansavia.Login
 	{
 		// Property fields
 		private IObserver<ILoginStepResult> m_observer;
+		private CancellationToken m_cancelToken;
 
 		public LansaviaAndroidLoginStep (){}
 
@@ -24,6 +25,7 @@ namespace Galradex.Lansavia.Login
 		protected override void SubscribeCore (IObserver<ILoginStepResult> observer, CancellationToken cancelToken)
 		{
 			m_observer = observer;
+			m_cancelToken = cancelToken;
 
 			// Runs the SDK start as a coroutine so the profile request only starts after it
 			// completes.
@@ -64,6 +66,13 @@ namespace Galradex.Lansavia.Login
 
 		private void OnSuccess (RawResult rawResult)
 		{
+			// A disposed subscription ends the step as cancelled, before the answer is read.
+			if (m_cancelToken.IsCancellationRequested)
+			{
+				m_observer.OnError(new OperationCanceledException(m_cancelToken));
+				return;
+			}
+
 			if (rawResult.statusCode < 200 || rawResult.statusCode > 299)
 			{
 				// Status 0 means no response arrived and is reported as a connection error rather
