@@ -41,12 +41,14 @@ namespace Galradex.Tests
 
         readonly PlayFabTitle m_title = PlayFabTitle.Current = new PlayFabTitle();
 
+        static readonly System.Reflection.Assembly s_parts = typeof(CloudScriptRequestSettings).Assembly;
+        static readonly System.Reflection.PropertyInfo s_sessionId = s_parts.GetType("Galradex.PlayFab.Requests.SessionData").GetProperty("SessionId");
+
         public RequestsTests()
         {
             TestScene.Load(() => Scene.AddAppBootstrap());
-            var requests = typeof(CloudScriptRequestSettings).Assembly;
-            ((List<float>)requests.GetType("Galradex.PlayFab.Requests.CloudScriptRequest").GetProperty("RequestTimes").GetValue(null)).Clear();
-            TestScene.ClearStatic(requests.GetType("Galradex.PlayFab.Requests.SessionData"), "<SessionId>k__BackingField");
+            ((List<float>)s_parts.GetType("Galradex.PlayFab.Requests.CloudScriptRequest").GetProperty("RequestTimes").GetValue(null)).Clear();
+            s_sessionId.SetValue(null, null);
             PlayFabClientAPI.LoginWithCustomID(new LoginWithCustomIDRequest { CustomId = "player-1", CreateAccount = true }, r => PlayFabLoginData.Entity = r.EntityToken.Entity, null);
             EngineHost.Frame();
         }
@@ -72,12 +74,14 @@ namespace Galradex.Tests
         {
             m_title.Functions["Echo"] = parameter => new { SessionId = (string)JObject.Parse((string)parameter)["SessionId"] };
             Assert.True(Run(new GenerateSessionIdRequest()).Completed);
-            var first = Run(new CloudScriptRequest<EchoResult>("Echo"), new CloudScriptRequestInput()).Value.SessionId;
-            Run(new GenerateSessionIdRequest());
-            var second = Run(new CloudScriptRequest<EchoResult>("Echo"), new CloudScriptRequestInput()).Value.SessionId;
+            var first = (string)s_sessionId.GetValue(null);
+            Assert.NotNull(first);
+            Assert.Equal(first, Run(new CloudScriptRequest<EchoResult>("Echo"), new CloudScriptRequestInput()).Value.SessionId);
 
-            Assert.Equal(32, first.Length + second.Length);
+            Run(new GenerateSessionIdRequest());
+            var second = (string)s_sessionId.GetValue(null);
             Assert.NotEqual(first, second);
+            Assert.Equal(second, Run(new CloudScriptRequest<EchoResult>("Echo"), new CloudScriptRequestInput()).Value.SessionId);
         }
 
         [Fact]
