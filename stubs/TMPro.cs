@@ -70,6 +70,8 @@ namespace TMPro
             var field = s_focused;
             if (!field || !field.isFocused || !field.interactable)
                 return;
+            if (Input.GetKeyDown(KeyCode.Backspace) && field.text.Length > 0)
+                field.text = field.text.Substring(0, field.text.Length - 1);
             if (Input.inputString.Length > 0)
             {
                 field.text += Input.inputString;

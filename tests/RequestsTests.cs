@@ -209,12 +209,11 @@ namespace Galradex.Tests
             retry.ConnectionRestored += () => restored++;
             m_title.Unreachable = true;
 
-            // Each failure after a retry makes ForceRetry available; the first one finds its own new
-            // entry already waiting, so it raises nothing.
+            // Each failure makes ForceRetry available, the first one included.
             var time = Run(new GetTimeRequest());
-            Assert.Equal(0, failures);
+            Assert.Equal(1, failures);
             // Waits of 1 s, then 2 s; the third failure raises ConnectionLost.
-            foreach (var (wait, expected) in new[] { (0.9f, 0), (0.2f, 1), (1.8f, 1), (0.3f, 2) })
+            foreach (var (wait, expected) in new[] { (0.9f, 1), (0.2f, 2), (1.8f, 2), (0.3f, 3) })
             {
                 EngineHost.RunFor(wait);
                 Assert.Equal(expected, failures);
@@ -224,11 +223,11 @@ namespace Galradex.Tests
             // A forced retry goes at once and keeps the 4 s step; the retry after it waits 8 s.
             retry.ForceRetry();
             EngineHost.Frame();
-            Assert.Equal(3, failures);
-            EngineHost.RunFor(3.8f);
-            Assert.Equal(3, failures);
-            EngineHost.RunFor(0.3f);
             Assert.Equal(4, failures);
+            EngineHost.RunFor(3.8f);
+            Assert.Equal(4, failures);
+            EngineHost.RunFor(0.3f);
+            Assert.Equal(5, failures);
 
             m_title.Unreachable = false;
             EngineHost.RunFor(7.8f);

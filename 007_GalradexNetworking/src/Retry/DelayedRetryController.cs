@@ -115,7 +115,7 @@ namespace Galradex.Networking.Retry
         {
             if (!m_actionsData.TryGetValue(connectAction, out var data))
             {
-                data = new RetryData {DelayIndex = 0};
+                data = new RetryData {DelayIndex = 0, IsRetrying = true};
                 m_actionsData[connectAction] = data;
             }
             else if (data.DelayIndex == m_stepToRaiseEvent && !m_eventRaised)
