@@ -10,6 +10,9 @@ namespace Galradex.Tests
 {
     public class CrossPromoTests : IDisposable
     {
+        /// <summary>Frames to wait for the server (real time: the first requests of a run take about a second).</summary>
+        const int Net = 3000;
+
         readonly CrossPromoServer m_server = new CrossPromoServer("t0ken");
         readonly List<string> m_log = new List<string>();
         CrossPromoInitializer m_initializer;
@@ -52,7 +55,7 @@ namespace Galradex.Tests
             m_server.Reminders.Add(new CrossPromoServer.Remind { player_id = "p1", game_id = 7, name = "Win", end_date = "2030-01-02 03:04:05" });
 
             Initialize();
-            Assert.True(TestScene.RunUntil(() => Promo.banner.alpha >= 1));
+            Assert.True(TestScene.RunUntil(() => Promo.banner.alpha >= 1, Net));
 
             var record = Assert.Single(m_server.Records);
             Assert.Equal(("7", "p1", "2", "click-1"), (record["login_game_id"], record["player_id"], record["campaign_id"], record["click_token"]));
@@ -65,7 +68,7 @@ namespace Galradex.Tests
 
             EngineHost.Click(Promo.banner.gameObject);
             Assert.False(Promo.banner.gameObject.activeSelf);
-            Assert.True(TestScene.RunUntil(() => m_log.Contains("OpenURL: https://m.example/new.apk")));
+            Assert.True(TestScene.RunUntil(() => m_log.Contains("OpenURL: https://m.example/new.apk"), Net));
             var stored = m_server.StoredCampaigns.Last();
             Assert.Equal(("9", "p1", "3"), (stored["game_id"], stored["player_id"], stored["campaign_id"]));
             Assert.NotEmpty(stored["token"]);
@@ -77,12 +80,12 @@ namespace Galradex.Tests
             m_server.Tasks.Add(new CrossPromoServer.Task { player_id = "p1", game_id = 5, task_key = "level_5", banner_url = m_server.Image(200, 200) });
             m_server.Tasks.Add(new CrossPromoServer.Task { player_id = "p1", game_id = 5, task_key = "win" });
             Initialize();
-            Assert.True(TestScene.RunUntil(() => Promo.banner.alpha >= 1));
+            Assert.True(TestScene.RunUntil(() => Promo.banner.alpha >= 1, Net));
             EngineHost.Click(Promo.glassPane.gameObject);
             Assert.False(Promo.banner.gameObject.activeSelf || Promo.glassPane.gameObject.activeSelf);
 
             EngineHost.Click(GameObject.Find("AchieveTaskButton"));
-            Assert.True(TestScene.RunUntil(() => Promo.archieveTaskBanner.alpha >= 1));
+            Assert.True(TestScene.RunUntil(() => Promo.archieveTaskBanner.alpha >= 1, Net));
             Assert.Equal(1, m_server.Tasks[0].status);
             Assert.True(Promo.glassPane.gameObject.activeSelf);
             Assert.False(Promo.archieveTask.gameObject.activeSelf);
@@ -91,7 +94,7 @@ namespace Galradex.Tests
             Assert.False(Promo.archieveTaskBanner.gameObject.activeSelf || Promo.glassPane.gameObject.activeSelf);
 
             Promo.AchieveTask("win");
-            Assert.True(TestScene.RunUntil(() => Promo.archieveTask.gameObject.activeSelf));
+            Assert.True(TestScene.RunUntil(() => Promo.archieveTask.gameObject.activeSelf, Net));
             Assert.False(Promo.glassPane.gameObject.activeSelf);
             EngineHost.RunFor(14.5f);
             Assert.True(Promo.archieveTask.gameObject.activeSelf);
@@ -117,7 +120,7 @@ namespace Galradex.Tests
             int before = m_log.Count;
             Initialize(down.Url);
             m_initializer.AchieveTask();
-            Assert.True(TestScene.RunUntil(() => m_log.Count - before == 3));
+            Assert.True(TestScene.RunUntil(() => m_log.Count - before == 3, Net));
             Assert.Equal(new[] { "CrossPromo GetCampaignInfo: " + down.Url + "campaign-info?playerId=p1&gameId=7", "Connection refused", "Connection refused" },
                 m_log.Skip(before));
         }
