@@ -28,7 +28,6 @@ namespace TMPro
         static TMP_InputField s_focused;
 
         public SubmitEvent onSubmit = new SubmitEvent();
-        public SubmitEvent onEndEdit = new SubmitEvent();
         public OnChangeEvent onValueChanged = new OnChangeEvent();
         public TMP_Text textComponent;
         public ContentType contentType;
@@ -81,7 +80,6 @@ namespace TMPro
             {
                 field.DeactivateInputField();
                 field.onSubmit.Invoke(field.text);
-                field.onEndEdit.Invoke(field.text);
             }
         }
     }

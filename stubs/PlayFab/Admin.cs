@@ -30,7 +30,7 @@ namespace PlayFab
                     if (!TitleData.TryGetValue(titleId, out var data))
                         TitleData[titleId] = data = new Dictionary<string, string>();
                     data[request.Key] = request.Value;
-                    resultCallback?.Invoke(new SetTitleDataResult { CustomData = customData });
+                    resultCallback?.Invoke(new SetTitleDataResult());
                 }
             });
         }

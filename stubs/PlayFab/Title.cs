@@ -1,5 +1,5 @@
 // Stand-in for a PlayFab title (a game's server), kept in memory: accounts by custom id with their
-// user data and virtual currency, the logged-in session, title data, news, a catalog with prices,
+// user data and virtual currency, the logged-in session, news, a catalog with prices,
 // cloud-script functions registered by name and the event log. The host or a test sets its data
 // through the plain members; the SDK stand-in (Api.cs) answers from it on a later frame.
 using System;
@@ -16,10 +16,9 @@ namespace PlayFab
     {
         public class Account
         {
-            public string PlayFabId, CustomId, EntityId, SessionTicket;
+            public string PlayFabId, EntityId, SessionTicket;
             public DateTime Created;
-            public DateTime? LastLogin;
-            public uint DataVersion;
+            public bool LoggedInBefore;
             public Dictionary<string, UserDataRecord> UserData = new Dictionary<string, UserDataRecord>();
             public Dictionary<string, int> VirtualCurrency = new Dictionary<string, int>();
         }
@@ -41,7 +40,6 @@ namespace PlayFab
 
         /// <summary>While set, every call answers ServiceUnavailable (HTTP 503).</summary>
         public bool Unreachable;
-        public Dictionary<string, string> TitleData = new Dictionary<string, string>();
         public List<TitleNewsItem> News = new List<TitleNewsItem>();
         public Dictionary<string, CatalogItem> Catalog = new Dictionary<string, CatalogItem>();
         /// <summary>A function gets the call's FunctionParameter; what it returns is sent back as JSON.</summary>
@@ -91,46 +89,27 @@ namespace PlayFab
             {
                 if (request.CreateAccount != true)
                     throw Fail(PlayFabErrorCode.AccountNotFound, "User not found");
-                account = new Account { PlayFabId = NewId(), EntityId = NewId(), CustomId = request.CustomId, Created = DateTime.UtcNow };
+                account = new Account { PlayFabId = NewId(), EntityId = NewId(), Created = DateTime.UtcNow };
                 Accounts.Add(request.CustomId, account);
             }
-            var lastLogin = account.LastLogin;
-            account.LastLogin = DateTime.UtcNow;
+            var newlyCreated = !account.LoggedInBefore;
+            account.LoggedInBefore = true;
             account.SessionTicket = account.PlayFabId + "-" + NewId();
             Session = account;
             return new LoginResult
             {
-                PlayFabId = account.PlayFabId, SessionTicket = account.SessionTicket, NewlyCreated = lastLogin == null, LastLoginTime = lastLogin,
-                EntityToken = new EntityTokenResponse { Entity = new ClientModels.EntityKey { Id = account.EntityId, Type = PlayerEntityType }, EntityToken = NewId() },
-                InfoResultPayload = Info(account, request.InfoRequestParameters)
+                PlayFabId = account.PlayFabId, SessionTicket = account.SessionTicket, NewlyCreated = newlyCreated,
+                EntityToken = new EntityTokenResponse { Entity = new ClientModels.EntityKey { Id = account.EntityId, Type = PlayerEntityType } }
             };
         }
 
+        /// <summary>The account info holds the title's first-login date (the account's creation).</summary>
         internal GetPlayerCombinedInfoResult CombinedInfo(GetPlayerCombinedInfoRequest request)
         {
             var account = LoggedIn();
-            return new GetPlayerCombinedInfoResult { PlayFabId = account.PlayFabId, InfoResultPayload = Info(account, request.InfoRequestParameters) };
+            var info = request.InfoRequestParameters?.GetUserAccountInfo == true ? new UserAccountInfo { TitleInfo = new UserTitleInfo { FirstLogin = account.Created } } : null;
+            return new GetPlayerCombinedInfoResult { InfoResultPayload = new GetPlayerCombinedInfoResultPayload { AccountInfo = info } };
         }
-
-        GetPlayerCombinedInfoResultPayload Info(Account account, GetPlayerCombinedInfoRequestParams ask)
-        {
-            if (ask == null)
-                return null;
-            return new GetPlayerCombinedInfoResultPayload
-            {
-                AccountInfo = !ask.GetUserAccountInfo ? null : new UserAccountInfo
-                {
-                    PlayFabId = account.PlayFabId, Created = account.Created, CustomIdInfo = new UserCustomIdInfo { CustomId = account.CustomId },
-                    TitleInfo = new UserTitleInfo { Created = account.Created, FirstLogin = account.Created, LastLogin = account.LastLogin }
-                },
-                UserData = ask.GetUserData ? Pick(account.UserData, ask.UserDataKeys) : null,
-                TitleData = ask.GetTitleData ? Pick(TitleData, ask.TitleDataKeys) : null,
-                UserVirtualCurrency = ask.GetUserVirtualCurrency ? new Dictionary<string, int>(account.VirtualCurrency) : null
-            };
-        }
-
-        static Dictionary<string, T> Pick<T>(Dictionary<string, T> all, List<string> keys)
-            => all.Where(pair => keys == null || keys.Contains(pair.Key)).ToDictionary(pair => pair.Key, pair => pair.Value);
 
         /// <summary>A script's own failure (unknown or throwing function) comes back in the result's Error.</summary>
         internal ExecuteCloudScriptResult ExecuteCloudScript(ExecuteCloudScriptRequest request)
@@ -153,11 +132,11 @@ namespace PlayFab
             return new GetTimeResult { Time = DateTime.UtcNow };
         }
 
-        /// <summary>Newest first, Count entries (10 if not given).</summary>
+        /// <summary>Newest first, at most 10 entries, as the server answers by default.</summary>
         internal GetTitleNewsResult GetTitleNews(GetTitleNewsRequest request)
         {
             LoggedIn();
-            return new GetTitleNewsResult { News = News.OrderByDescending(item => item.Timestamp).Take(request.Count ?? 10).ToList() };
+            return new GetTitleNewsResult { News = News.OrderByDescending(item => item.Timestamp).Take(10).ToList() };
         }
 
         /// <summary>Pays the item's price in the given currency and grants it, with a bundle's contents.</summary>
@@ -179,7 +158,7 @@ namespace PlayFab
 
         void Grant(Account account, CatalogItem item, List<ItemInstance> granted)
         {
-            granted.Add(new ItemInstance { ItemId = item.ItemId, ItemInstanceId = NewId(), BundleContents = item.BundledItems, RemainingUses = item.Uses, UsesIncrementedBy = item.Uses });
+            granted.Add(new ItemInstance { ItemId = item.ItemId, BundleContents = item.BundledItems, RemainingUses = item.Uses });
             foreach (var currency in item.BundledCurrencies ?? new Dictionary<string, int>())
             {
                 account.VirtualCurrency.TryGetValue(currency.Key, out var balance);
@@ -194,10 +173,10 @@ namespace PlayFab
         {
             var account = LoggedIn();
             foreach (var pair in request.Data ?? new Dictionary<string, string>())
-                account.UserData[pair.Key] = new UserDataRecord { Value = pair.Value, LastUpdated = DateTime.UtcNow, Permission = request.Permission ?? UserDataPermission.Private };
+                account.UserData[pair.Key] = new UserDataRecord { Value = pair.Value, Permission = request.Permission ?? UserDataPermission.Private };
             foreach (var key in request.KeysToRemove ?? new List<string>())
                 account.UserData.Remove(key);
-            return new UpdateUserDataResult { DataVersion = ++account.DataVersion };
+            return new UpdateUserDataResult();
         }
 
         internal WriteEventResponse WritePlayerEvent(WriteClientPlayerEventRequest request)
@@ -206,16 +185,16 @@ namespace PlayFab
             Events.Add(new EventContents
             {
                 Entity = new EventsModels.EntityKey { Id = account.EntityId, Type = PlayerEntityType }, EventNamespace = "title.player",
-                Name = request.EventName, Payload = request.Body, OriginalTimestamp = request.Timestamp ?? DateTime.UtcNow
+                Name = request.EventName, Payload = request.Body
             });
-            return new WriteEventResponse { EventId = NewId() };
+            return new WriteEventResponse();
         }
 
         internal WriteEventsResponse WriteTelemetryEvents(WriteEventsRequest request)
         {
             LoggedIn();
             Events.AddRange(request.Events);
-            return new WriteEventsResponse { AssignedEventIds = request.Events.Select(_ => NewId()).ToList() };
+            return new WriteEventsResponse();
         }
     }
 }

@@ -26,11 +26,8 @@ namespace UnityEngine
     {
         public static string inputString { get; internal set; } = "";
         public static bool GetKeyDown(KeyCode key) => EngineHost.s_keysDown.Contains(key);
-        public static bool GetKey(KeyCode key) => EngineHost.s_keysDown.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => false;
         public static bool GetMouseButtonDown(int button) => false;
         public static bool anyKeyDown => EngineHost.s_keysDown.Count > 0 || inputString.Length > 0;
-        public static bool anyKey => anyKeyDown;
     }
 
     public enum LogType { Error, Assert, Warning, Log, Exception }
@@ -41,7 +38,6 @@ namespace UnityEngine
         public static void LogWarning(object message) => Write(LogType.Warning, message);
         public static void LogError(object message) => Write(LogType.Error, message);
         public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
-        public static void LogWarningFormat(string format, params object[] args) => LogWarning(string.Format(format, args));
         public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
         public static void LogException(Exception exception) => Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace);
 
@@ -58,22 +54,15 @@ namespace UnityEngine
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
 
         public static event LogCallback logMessageReceived;
-        public static event Action quitting;
 
         /// <summary>The host sets it; the example uses the repo root, as Unity's Assets folder.</summary>
         public static string dataPath { get; set; } = Directory.GetCurrentDirectory();
-        public static string persistentDataPath => dataPath;
         public static string absoluteURL { get; set; } = "";
         public static string productName { get; set; } = "Galradex";
         public static string version { get; set; } = "1.0";
         public static bool isPlaying => true;
-        public static bool isEditor => false;
 
-        public static void Quit()
-        {
-            EngineHost.QuitRequested = true;
-            quitting?.Invoke();
-        }
+        public static void Quit() => EngineHost.QuitRequested = true;
 
         /// <summary>No browser here: the URL is logged.</summary>
         public static void OpenURL(string url) => Debug.Log("OpenURL: " + url);
@@ -148,9 +137,7 @@ namespace UnityEngine
     {
         public static int Min(int a, int b) => Math.Min(a, b);
         public static float Min(float a, float b) => Math.Min(a, b);
-        public static int Max(int a, int b) => Math.Max(a, b);
         public static float Max(float a, float b) => Math.Max(a, b);
-        public static float Abs(float f) => Math.Abs(f);
         public static int RoundToInt(float f) => (int)Math.Round(f, MidpointRounding.ToEven);
         public static float Clamp(float value, float min, float max) => Math.Max(min, Math.Min(max, value));
         public static float Clamp01(float value) => Clamp(value, 0f, 1f);
@@ -160,7 +147,6 @@ namespace UnityEngine
     {
         public float x, y;
         public Vector2(float x, float y) { this.x = x; this.y = y; }
-        public static Vector2 zero => new Vector2(0, 0);
         public static bool operator ==(Vector2 a, Vector2 b) => a.x == b.x && a.y == b.y;
         public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
         public override bool Equals(object o) => o is Vector2 v && v == this;
@@ -173,7 +159,6 @@ namespace UnityEngine
         public float x, y, z;
         public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
         public static Vector3 one => new Vector3(1, 1, 1);
-        public static Vector3 zero => new Vector3(0, 0, 0);
     }
 
     public struct Rect
@@ -188,7 +173,6 @@ namespace UnityEngine
         public float r, g, b, a;
         public Color(float r, float g, float b, float a = 1f) { this.r = r; this.g = g; this.b = b; this.a = a; }
         public static Color white => new Color(1, 1, 1);
-        public static Color black => new Color(0, 0, 0);
         public static Color red => new Color(1, 0, 0);
         public static Color green => new Color(0, 1, 0);
         public static Color gray => new Color(0.5f, 0.5f, 0.5f);
@@ -206,10 +190,7 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, BackQuote = 96,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        Delete = 127, KeypadEnter = 271, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276,
-        F1 = 282, Mouse0 = 323, Mouse1 = 324, Mouse2 = 325
+        None = 0, Backspace = 8, Tab = 9, Return = 13, BackQuote = 96, KeypadEnter = 271, UpArrow = 273, DownArrow = 274
     }
 
     [AttributeUsage(AttributeTargets.Field)]
@@ -228,14 +209,10 @@ namespace UnityEngine
         public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
     }
 
-    public enum RuntimeInitializeLoadType { AfterSceneLoad, BeforeSceneLoad }
-
     /// <summary>The method runs once after the first scene's Awake, before Start (EngineHost.LoadScene).</summary>
     [AttributeUsage(AttributeTargets.Method)]
     public sealed class RuntimeInitializeOnLoadMethodAttribute : Attribute
     {
-        public RuntimeInitializeOnLoadMethodAttribute() { }
-        public RuntimeInitializeOnLoadMethodAttribute(RuntimeInitializeLoadType loadType) { }
     }
 
     [AttributeUsage(AttributeTargets.Class)]
@@ -266,10 +243,10 @@ namespace UnityEngine
         }
     }
 
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
+    public enum RenderMode { ScreenSpaceOverlay }
 
     [Flags]
-    public enum AdditionalCanvasShaderChannels { None = 0, TexCoord1 = 1, TexCoord2 = 2, TexCoord3 = 4, Normal = 8, Tangent = 16 }
+    public enum AdditionalCanvasShaderChannels { None = 0 }
 
     public sealed class Canvas : Behaviour
     {
@@ -283,8 +260,6 @@ namespace UnityEngine
     public sealed class CanvasGroup : Behaviour
     {
         public float alpha { get; set; } = 1f;
-        public bool interactable { get; set; } = true;
-        public bool blocksRaycasts { get; set; } = true;
     }
 
     public class AndroidJavaException : Exception
@@ -294,7 +269,7 @@ namespace UnityEngine
 
     /// <summary>The Android bridge as a device with no apps installed: the package manager finds no
     /// launch intent, and starting a null intent throws, as Java does.</summary>
-    public class AndroidJavaObject : IDisposable
+    public class AndroidJavaObject
     {
         readonly string m_className;
 
@@ -322,8 +297,6 @@ namespace UnityEngine
                 return (T)(object)new AndroidJavaObject("android.app.Activity");
             throw new AndroidJavaException("java.lang.NoSuchFieldError: " + fieldName);
         }
-
-        public void Dispose() { }
     }
 
     public class AndroidJavaClass : AndroidJavaObject

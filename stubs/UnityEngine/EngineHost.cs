@@ -248,15 +248,10 @@ namespace UnityEngine
 
         internal static void Invoke(MonoBehaviour target, string method, float delay) => s_invokes.Add((target, method, Time.time + delay));
 
-        internal static void CancelInvoke(MonoBehaviour target, string method) => s_invokes.RemoveAll(i => i.target == target && (method == null || i.method == method));
-
-        internal static bool IsInvoking(MonoBehaviour target, string method) => s_invokes.Any(i => i.target == target && i.method == method);
-
-        internal static void Destroy(Object obj, bool now)
+        /// <summary>Destroy takes effect at the end of the frame, as in Unity.</summary>
+        internal static void Destroy(Object obj)
         {
-            if (!obj) return;
-            if (now) DestroyNow(obj);
-            else if (!s_toDestroy.Contains(obj)) s_toDestroy.Add(obj);
+            if (obj && !s_toDestroy.Contains(obj)) s_toDestroy.Add(obj);
         }
 
         static void DestroyNow(Object obj)
@@ -300,7 +295,7 @@ namespace UnityEngine
             var map = new Dictionary<Object, Object>();
             GameObject CloneTree(GameObject src)
             {
-                var go = new GameObject(true) { name = src.name, m_activeSelf = src.m_activeSelf, tag = src.tag };
+                var go = new GameObject(true) { name = src.name, m_activeSelf = src.m_activeSelf };
                 map[src] = go;
                 foreach (var c in src.m_components)
                 {

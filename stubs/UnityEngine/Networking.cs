@@ -74,8 +74,6 @@ namespace UnityEngine.Networking
 
         public static string UnEscapeURL(string s) => Uri.UnescapeDataString(s.Replace('+', ' '));
 
-        public static string EscapeURL(string s) => Uri.EscapeDataString(s);
-
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             var operation = new UnityWebRequestAsyncOperation();

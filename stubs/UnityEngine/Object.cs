@@ -32,9 +32,7 @@ namespace UnityEngine
         public override int GetHashCode() => base.GetHashCode();
         public override string ToString() => name;
 
-        public static void Destroy(Object obj) => EngineHost.Destroy(obj, false);
-        public static void Destroy(Object obj, float delay) => EngineHost.Destroy(obj, false);
-        public static void DestroyImmediate(Object obj) => EngineHost.Destroy(obj, true);
+        public static void Destroy(Object obj) => EngineHost.Destroy(obj);
 
         public static void DontDestroyOnLoad(Object target)
         {
@@ -44,7 +42,6 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object => (T)EngineHost.Clone(original, null);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)EngineHost.Clone(original, parent);
-        public static Object Instantiate(Object original) => EngineHost.Clone(original, null);
 
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
 
@@ -67,8 +64,6 @@ namespace UnityEngine
         internal bool m_activeSelf = true;
         internal bool m_dontDestroy;
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name, params Type[] components)
         {
             this.name = name;
@@ -84,7 +79,6 @@ namespace UnityEngine
         public GameObject gameObject => this;
         public bool activeSelf => m_activeSelf;
         public bool activeInHierarchy => !m_destroyed && m_activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
-        public string tag { get; set; } = "Untagged";
 
         public void SetActive(bool value)
         {
@@ -114,7 +108,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
         public Component GetComponent(Type type) => m_components.FirstOrDefault(type.IsInstanceOfType);
-        public T GetComponentInChildren<T>() => transform.GetComponentInChildren<T>();
         public T[] GetComponentsInChildren<T>() => transform.GetComponentsInChildren<T>();
         public T GetComponentInParent<T>() => transform.GetComponentInParent<T>();
 
@@ -138,12 +131,9 @@ namespace UnityEngine
         public GameObject gameObject => m_gameObject;
         public Transform transform => m_gameObject.transform;
         public override string name { get { return m_gameObject.name; } set { m_gameObject.name = value; } }
-        public string tag => m_gameObject.tag;
 
         public T GetComponent<T>() => m_gameObject.GetComponent<T>();
         public Component GetComponent(Type type) => m_gameObject.GetComponent(type);
-
-        public T GetComponentInChildren<T>() => GetComponentsInChildren<T>().FirstOrDefault();
 
         public T[] GetComponentsInChildren<T>()
         {
@@ -173,19 +163,16 @@ namespace UnityEngine
         }
     }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Transform m_parent;
         internal List<Transform> m_children = new List<Transform>();
 
         public Vector3 localScale { get; set; } = Vector3.one;
-        public Vector3 localPosition { get; set; }
         public Vector3 eulerAngles { get; set; }
 
-        public Transform parent { get { return m_parent; } set { SetParent(value); } }
+        public Transform parent => m_parent;
         public Transform root => m_parent == null ? this : m_parent.root;
-        public int childCount => m_children.Count;
-        public Transform GetChild(int index) => m_children[index];
 
         public void SetParent(Transform p) => SetParent(p, true);
 
@@ -221,7 +208,6 @@ namespace UnityEngine
 
         public void SetAsFirstSibling() => Move(0);
         public void SetAsLastSibling() => Move(m_parent == null ? 0 : m_parent.m_children.Count - 1);
-        public int GetSiblingIndex() => m_parent == null ? 0 : m_parent.m_children.IndexOf(this);
 
         void Move(int index)
         {
@@ -230,8 +216,6 @@ namespace UnityEngine
             m_parent.m_children.Remove(this);
             m_parent.m_children.Insert(index, this);
         }
-
-        public IEnumerator GetEnumerator() => m_children.ToList().GetEnumerator();
     }
 
     /// <summary>Every object's transform is a RectTransform here; rect is its sizeDelta.</summary>
@@ -281,28 +265,11 @@ namespace UnityEngine
             return coroutine;
         }
 
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null) routine.m_done = true;
-        }
-
-        public void StopAllCoroutines()
-        {
-            foreach (var c in m_coroutines) c.m_done = true;
-        }
-
         public void Invoke(string methodName, float time) => EngineHost.Invoke(this, methodName, time);
-        public void CancelInvoke() => EngineHost.CancelInvoke(this, null);
-        public void CancelInvoke(string methodName) => EngineHost.CancelInvoke(this, methodName);
-        public bool IsInvoking(string methodName) => EngineHost.IsInvoking(this, methodName);
-
-        public static void print(object message) => Debug.Log(message);
     }
 
     public class ScriptableObject : Object
     {
-        public static T CreateInstance<T>() where T : ScriptableObject => (T)Activator.CreateInstance(typeof(T), true);
-        public static ScriptableObject CreateInstance(Type type) => (ScriptableObject)Activator.CreateInstance(type, true);
     }
 
     public class YieldInstruction { }
@@ -332,7 +299,6 @@ namespace UnityEngine
                 case WaitForSeconds _: return Time.time < m_waitUntil;
                 case Coroutine c: return !c.m_done;
                 case AsyncOperation op: return !op.isDone;
-                case CustomYieldInstruction y: return y.keepWaiting;
                 default: return false;
             }
         }
@@ -376,16 +342,6 @@ namespace UnityEngine
     {
         internal readonly float m_seconds;
         public WaitForSeconds(float seconds) { m_seconds = seconds; }
-    }
-
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current => null;
-        public bool MoveNext() => keepWaiting;
-        public void Reset() { }
     }
 
     public class AsyncOperation : YieldInstruction

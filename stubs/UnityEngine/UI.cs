@@ -14,8 +14,6 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase
     {
         protected readonly List<Delegate> m_listeners = new List<Delegate>();
-        public void RemoveAllListeners() => m_listeners.Clear();
-        public int GetListenerCount() => m_listeners.Count;
     }
 
     public class UnityEvent : UnityEventBase
@@ -59,7 +57,7 @@ namespace UnityEngine.EventSystems
         public BaseEventData(EventSystem eventSystem) { }
     }
 
-    public enum EventTriggerType { PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick }
+    public enum EventTriggerType { PointerClick = 4 }
 
     public class EventTrigger : MonoBehaviour
     {
@@ -134,17 +132,16 @@ namespace UnityEngine.UI
 
     public class ContentSizeFitter : UIBehaviour
     {
-        public enum FitMode { Unconstrained, MinSize, PreferredSize }
+        public enum FitMode { Unconstrained, PreferredSize = 2 }
 
-        public FitMode horizontalFit;
         public FitMode verticalFit;
     }
 
     public class CanvasScaler : UIBehaviour
     {
         public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
-        public enum ScreenMatchMode { MatchWidthOrHeight, Expand, Shrink }
-        public enum Unit { Centimeters, Millimeters, Inches, Points, Picas }
+        public enum ScreenMatchMode { MatchWidthOrHeight }
+        public enum Unit { Points = 3 }
 
         public ScaleMode uiScaleMode;
         public float scaleFactor = 1;
@@ -159,7 +156,7 @@ namespace UnityEngine.UI
 
     public class GraphicRaycaster : UIBehaviour
     {
-        public enum BlockingObjects { None, TwoD, ThreeD, All }
+        public enum BlockingObjects { None }
 
         public bool ignoreReversedGraphics = true;
         public BlockingObjects blockingObjects;
