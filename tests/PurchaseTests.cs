@@ -12,12 +12,6 @@ namespace Galradex.Tests
 {
     public class PurchaseTests
     {
-        class OfferInput : IPurchaseOfferInput
-        {
-            public int OfferId { get; set; }
-            public object CustomData { get; set; }
-        }
-
         class Run
         {
             public PurchaseOfferResult Result;
@@ -36,7 +30,7 @@ namespace Galradex.Tests
         {
             var run = new Run();
             new PurchaseOfferRequest<SimpleRequestResult>(new LansaviaPurchaseWithRmRequest(new LansaviaAndroidPaymentRequest()), null, null)
-                .Init(new OfferInput { OfferId = offerId })
+                .Init(new ProcessOfferInput { OfferId = offerId })
                 .Subscribe(r => run.Result = r, e => run.Error = e, () => run.Completed = true);
             if (status != 0)
                 LansaviaPlatform.Orders[^1].status = status;

@@ -89,15 +89,24 @@ namespace Galradex.Tests
         {
             int multiSessions = 0;
             Systems<IMultiSessionController>().MultiSessionDetected += () => multiSessions++;
-            m_title.Functions["Ok"] = _ => "{\"SessionId\":\"from script\"}";
-            m_title.Functions["Fails"] = _ => new { ErrorCode = 7, ErrorMessage = "not allowed", MultiSessionDetected = true };
+            m_title.Functions["Ok"] = _ => { m_title.ScriptLogs.Add(new LogStatement { Level = "Info", Message = "granted" }); return "{\"SessionId\":\"from script\"}"; };
+            m_title.Functions["Fails"] = _ => { m_title.ScriptLogs.Add(new LogStatement { Level = "Error", Message = "denied" }); return new { ErrorCode = 7, ErrorMessage = "not allowed", MultiSessionDetected = true }; };
             m_title.Functions["Elsewhere"] = _ => new { MultiSessionDetected = true };
 
+            // With debug logs on, a script's own log lines are logged as one block, an error if any line is.
+            var logged = new List<(LogType, string)>();
+            Application.LogCallback onLog = (message, stack, type) => { if (message.Contains("Cloud Script logs")) logged.Add((type, message)); };
+            Application.logMessageReceived += onLog;
+            CloudScriptRequestSettings.EnableDebugLogs = true;
             var ok = Run(new CloudScriptRequest<EchoResult>("Ok"), new CloudScriptRequestInput());
+            var failed = Assert.IsType<GameLogicException>(Run(new CloudScriptRequest<EchoResult>("Fails"), new CloudScriptRequestInput()).Error);
+            CloudScriptRequestSettings.EnableDebugLogs = false;
+            Application.logMessageReceived -= onLog;
+            Assert.Equal(new[] { (LogType.Log, "Ok Cloud Script logs:\nInfo: granted\n"), (LogType.Error, "Fails Cloud Script logs:\nError: denied\n") },
+                logged.Select(l => (l.Item1, l.Item2.Replace("\r", ""))));
+
             Assert.True(ok.Completed);
             Assert.Equal("from script", ok.Value.SessionId);
-
-            var failed = Assert.IsType<GameLogicException>(Run(new CloudScriptRequest<EchoResult>("Fails"), new CloudScriptRequestInput()).Error);
             Assert.Equal((7, "not allowed", false), (failed.ErrorCode, failed.ErrorMessage, failed.MultiSessionDetected));
             Assert.Equal(0, multiSessions);
 
@@ -165,13 +174,7 @@ namespace Galradex.Tests
             Assert.Contains("ItemNotFound", Assert.IsType<PlayFabException>(Run(new PlayFabPurchaseItemRequest(null), Input(99, 50)).Error).Message);
         }
 
-        static PurchaseItemInput Input(int itemId, int price)
-        {
-            var input = new PurchaseItemInput();
-            foreach (var (name, value) in new (string, object)[] { ("ItemId", itemId), ("Price", price), ("VirtualCurrency", "GD") })
-                typeof(PurchaseItemInput).GetProperty(name).SetValue(input, value);
-            return input;
-        }
+        static PurchaseItemInput Input(int itemId, int price) => new PurchaseItemInput(itemId, price, "GD");
 
         static object Read(OfferItemData item, string property) => typeof(OfferItemData).GetProperty(property).GetValue(item);
 

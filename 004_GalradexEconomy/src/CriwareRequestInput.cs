@@ -5,7 +5,7 @@ namespace Galradex.Economy
     /// <summary>
     /// Input naming the offer to process, with free-form CustomData carried alongside it.
     /// </summary>
-    public class ProcessOfferInput : IRequestInput
+    public class ProcessOfferInput : IPurchaseOfferInput
     {
         public int OfferId { get; set; }
 
@@ -17,6 +17,13 @@ namespace Galradex.Economy
     /// </summary>
     public class PurchaseItemInput : IRequestInput
     {
+        public PurchaseItemInput(int itemId, int price, string virtualCurrency)
+        {
+            ItemId = itemId;
+            Price = price;
+            VirtualCurrency = virtualCurrency;
+        }
+
         public int ItemId { get; private set; }
 
         public int Price { get; private set; }

@@ -47,6 +47,8 @@ namespace PlayFab
         {
             { "GenerateSessionId", _ => new { SessionId = NewId() } }
         };
+        /// <summary>A function adds its log lines here while it runs; they come back in the result's Logs.</summary>
+        public List<LogStatement> ScriptLogs;
         public Dictionary<string, Account> Accounts = new Dictionary<string, Account>();
         /// <summary>The logged-in account, which the calls after login act for.</summary>
         public Account Session;
@@ -115,7 +117,7 @@ namespace PlayFab
         internal ExecuteCloudScriptResult ExecuteCloudScript(ExecuteCloudScriptRequest request)
         {
             LoggedIn();
-            var result = new ExecuteCloudScriptResult { FunctionName = request.FunctionName };
+            var result = new ExecuteCloudScriptResult { FunctionName = request.FunctionName, Logs = ScriptLogs = new List<LogStatement>() };
             if (!Functions.TryGetValue(request.FunctionName ?? "", out var function))
                 result.Error = new ScriptExecutionError { Error = "CloudScriptNotFound", Message = "No function named " + request.FunctionName + " was found to execute" };
             else

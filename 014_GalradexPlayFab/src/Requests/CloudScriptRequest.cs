@@ -126,7 +126,10 @@ namespace Galradex.PlayFab.Requests
 					else
 					{
 						if (CloudScriptRequestSettings.EnableDebugLogs)
+						{
 							Debug.Log("CloudScript " + m_functionName + " success.");
+							LogLogs(res);
+						}
 
 						var funcResJson = res.FunctionResult.ToString();
 						var funcResult = CloudScriptRequestSettings.Serializer.Deserialize<T>(funcResJson);
