@@ -27,7 +27,7 @@ static class Program
 
     static void Main()
     {
-        Application.dataPath = FindRoot();
+        Application.dataPath = Application.persistentDataPath = FindRoot();
         EngineHost.LoadScene(Scene.Build);
         using var crossPromoServer = Scene.StartCrossPromo();
 

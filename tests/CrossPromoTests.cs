@@ -48,7 +48,7 @@ namespace Galradex.Tests
         [Fact]
         public void InitializeRecordsConfirmsRemindsAndShowsTheBannerThatLaunchesItsGame()
         {
-            m_server.StoredCampaigns.Add(new Dictionary<string, string> { ["game_id"] = "7", ["player_id"] = "p1", ["campaign_id"] = "2", ["token"] = "click-1" });
+            m_server.StoredCampaigns.Add(new Dictionary<string, string> { ["game_id"] = "7", ["player_id"] = "p1", ["campaign_id"] = "2", ["token"] = "click-1", ["source_mobile_url"] = "https://m.example/old.apk" });
             m_server.Tasks.Add(new CrossPromoServer.Task { player_id = "p1", game_id = 7, task_key = "done", status = 1 });
             m_server.Tasks.Add(new CrossPromoServer.Task { player_id = "p1", game_id = 7, task_key = "open" });
             m_server.Tasks.Add(new CrossPromoServer.Task { player_id = "p1", game_id = 7, task_key = "paid", status = 1, reward_received = 1 });
@@ -72,6 +72,12 @@ namespace Galradex.Tests
             var stored = m_server.StoredCampaigns.Last();
             Assert.Equal(("9", "p1", "3"), (stored["game_id"], stored["player_id"], stored["campaign_id"]));
             Assert.NotEmpty(stored["token"]);
+
+            // Returning from an achieved task still launches the game that brought the player here.
+            Promo.AchieveTask("open");
+            Assert.True(TestScene.RunUntil(() => Promo.archieveTask.gameObject.activeSelf, Net));
+            EngineHost.Click(Promo.archieveTaskReturn.gameObject);
+            Assert.Contains("OpenURL: https://m.example/old.apk", m_log);
         }
 
         [Fact]

@@ -60,7 +60,7 @@ namespace Galradex.Tests
             Enter("help");
             Enter("help test");
             Enter("test");
-            Assert.Equal(new[] { "help", "  HELP    HELP [command]", "  \tcommand - displays help information on that command", "  TEST    Only test Only test",
+            Assert.Equal(new[] { "help", "  HELP    Provides help information for registered commands", "  TEST    Only test",
                 "help test", "  Only test", "  Only test Only test", "test", "  It work fine man" }, Lines().Skip(10));
 
             Press(KeyCode.BackQuote);
@@ -80,6 +80,8 @@ namespace Galradex.Tests
             var input = Object.FindObjectOfType<TMP_InputField>();
             Enter("help");
             Enter("test");
+            // The submit button with an empty field runs nothing and keeps no history entry.
+            DeveloperConsole.Instance.UseCommand();
             EngineHost.Type("x");
             EngineHost.Frame();
             var seen = new[] { KeyCode.UpArrow, KeyCode.UpArrow, KeyCode.UpArrow, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.DownArrow }
@@ -126,6 +128,10 @@ namespace Galradex.Tests
             var lines = DeveloperConsole.Instance.GetComponentsInChildren<TMP_Text>().Where(t => t.name == "Line").ToArray();
             Assert.Equal(new[] { "Unregistering command: [count]", "Unregistering command: [help]", "Unrecognized command: [count]" }, lines.Skip(lines.Length - 3).Select(t => t.text));
             Assert.Equal(Color.gray, lines[lines.Length - 3].color);
+
+            // With no help command, rejected arguments show only the error.
+            Enter("test a b");
+            Assert.Equal("Invalid arguments for command: [test]", Lines().Last());
         }
 
         [Fact]

@@ -91,7 +91,7 @@ namespace Galradex.Tests
         }
 
         [Fact]
-        public void UnknownIdFailsWhenAccountsAreNotCreated()
+        public void PlayFabStepFailsOnAnUnknownIdOrARefusedResult()
         {
             Start("u-404");
             var provider = new CompoundLoginProvider(new LansaviaAndroidLoginStep(),
@@ -101,6 +101,22 @@ namespace Galradex.Tests
 
             Assert.Contains("AccountNotFound", Assert.IsType<PlayFabException>(run.Error).Message);
             Assert.Empty(PlayFabTitle.Current.Accounts);
+
+            // A result processor's own error is the only error the step sends.
+            var refused = new Refusal();
+            new PlayFabLoginStep(refused, new GetPlayerCombinedInfoRequestParams()).Init(new LansaviaUserData { Id = "u-404" }).Subscribe(refused);
+            TestScene.RunUntil(() => false, 10);
+            Assert.Equal("refused", Assert.Single(refused.Errors).Message);
+        }
+
+        /// <summary>Refuses every login result, and records what the step sends on.</summary>
+        class Refusal : IPlayFabLoginResultProcessor, IObserver<ILoginStepResult>
+        {
+            public readonly List<Exception> Errors = new List<Exception>();
+            public void Process(ILoginStepInput prevStepResult, object loginResult, IObserver<ILoginStepResult> observer) => observer.OnError(new Exception("refused"));
+            public void OnNext(ILoginStepResult value) { }
+            public void OnError(Exception error) => Errors.Add(error);
+            public void OnCompleted() { }
         }
 
         [Fact]

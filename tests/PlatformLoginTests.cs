@@ -30,7 +30,7 @@ namespace Galradex.Tests
         void Start()
         {
             TestScene.Load(() => Scene.AddPlatformLogin(new GameObject("Canvas").transform));
-            Application.dataPath = m_dir;
+            Application.persistentDataPath = m_dir;
             EngineHost.Frame();
         }
 

@@ -88,12 +88,12 @@ namespace Galradex.Tests
             Assert.Equal(2, inner.OfferId);
             Assert.Empty(inner.Items);
 
-            // With no items, PurchaseOfferRequest passes on nothing, nor does it complete.
+            // With no items, PurchaseOfferRequest passes on nothing, but it completes.
             var cancelled = Buy(2, 3);
             LansaviaPlatform.NextPageEvent = new WebViewEvent { kind = WebViewEventKind.UrlIgnored };
             var ignored = Buy(2);
             foreach (var run in new[] { cancelled, ignored })
-                Assert.True(run.Result == null && run.Error == null && !run.Completed);
+                Assert.True(run.Result == null && run.Error == null && run.Completed);
         }
 
         [Fact]

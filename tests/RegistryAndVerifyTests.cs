@@ -40,7 +40,7 @@ namespace Galradex.Tests
             Assert.Throws<ArgumentException>(() => Verify<ArgumentException>.IsNull(new object(), "n"));
             Assert.Throws<ArgumentNullException>(() => Verify<ArgumentNullException>.IsNotNull(null, "nn"));
             Assert.Throws<ArgumentException>(() => Verify<ArgumentException>.AreEqual(1, 2, "i"));
-            Assert.Throws<ArgumentException>(() => Verify<ArgumentException>.AreEqual((object)1, (object)1, "boxed values are compared by reference"));
+            Verify<ArgumentException>.AreEqual((object)1, (object)1, "boxed values are compared by value");
             Assert.Throws<ArgumentException>(() => Verify<ArgumentException>.AreEqual("a", "b", "e"));
             Verify<ArgumentException>.AreEqual("a", "a", "same");
             Verify<ArgumentException>.IsTrue(true);

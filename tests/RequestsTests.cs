@@ -82,6 +82,10 @@ namespace Galradex.Tests
             var second = (string)s_sessionId.GetValue(null);
             Assert.NotEqual(first, second);
             Assert.Equal(second, Run(new CloudScriptRequest<EchoResult>("Echo"), new CloudScriptRequestInput()).Value.SessionId);
+
+            // A failed script call reaches the caller.
+            m_title.Functions.Remove("GenerateSessionId");
+            Assert.Contains("CloudScriptNotFound", Assert.IsType<PlayFabException>(Run(new GenerateSessionIdRequest()).Error).Message);
         }
 
         [Fact]
@@ -115,6 +119,10 @@ namespace Galradex.Tests
 
             var missing = Run(new CloudScriptRequest<EchoResult>("Missing"), new CloudScriptRequestInput()).Error;
             Assert.Contains("CloudScriptNotFound", Assert.IsType<PlayFabException>(missing).Message);
+
+            // A script that returns nothing fails the request instead of leaving it unanswered.
+            m_title.Functions["Nothing"] = _ => null;
+            Assert.Equal("Could not deserialize result as: EchoResult", Run(new CloudScriptRequest<EchoResult>("Nothing"), new CloudScriptRequestInput()).Error.Message);
         }
 
         [Fact]

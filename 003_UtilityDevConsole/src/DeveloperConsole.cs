@@ -604,6 +604,12 @@ namespace Utility.DevConsole
 
         private void HandleCommandExecute(string cmd)
         {
+            // The button entry points reach here without HandleCommand's empty-text check.
+            if (string.IsNullOrWhiteSpace(cmd))
+            {
+                return;
+            }
+
             if (_CommandsHistory.Count > _HistoryLimit)
             {
                 _CommandsHistory.RemoveRange(_HistoryLimit - 1, _CommandsHistory.Count - _HistoryLimit);
@@ -651,7 +657,7 @@ namespace Utility.DevConsole
                 {
                     AddLine(_FontSettings.ErrorColor, "Invalid arguments for command: [{0}]", command.Name);
 
-                    FindCommand("help").Execute(command.Name);
+                    FindCommand("help")?.Execute(command.Name);
                 }
             }
             else

@@ -66,13 +66,13 @@ namespace Galradex.Economy
 
         private void HandleBundle(PurchaseOfferResult result)
         {
-            // A result with no bundle or currency pack is ignored, so the observer gets neither
-            // OnNext nor OnCompleted.
+            // A result with no bundle or currency pack is not passed on; the purchase still
+            // completes, so the caller stops waiting.
             if(result.Items.Exists(it => it.IsBundle || it.IsVcPack))
             {
                 m_observer.OnNext(result);
-                m_observer.OnCompleted();
             }
+            m_observer.OnCompleted();
 
         }
     }

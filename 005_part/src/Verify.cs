@@ -29,8 +29,8 @@ public static class Verify<T>
 
     public static void AreEqual(object expected, object actual, string msg = null, [CallerFilePath] string sourceFilePath = "")
     {
-        // == on object compares references, so two separately boxed equal values count as unequal.
-        Validate(() => expected == actual, delegate { }, msg, sourceFilePath);
+        // Equals compares values, so two separately boxed equal values count as equal.
+        Validate(() => Equals(expected, actual), delegate { }, msg, sourceFilePath);
     }
     public static void AreEqual(int expected, int actual, string msg = null, [CallerFilePath] string sourceFilePath = "")
     {

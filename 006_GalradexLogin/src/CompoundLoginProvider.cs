@@ -65,8 +65,9 @@ namespace Galradex.Login
                 Verify<ArgumentNullException>.IsNotNull(observer, nameof(observer));
 
                 // Only one observer is kept; a second Subscribe replaces the first and restarts
-                // from step zero's input without resetting m_stepIndex.
+                // from step zero.
                 m_observer = observer;
+                m_stepIndex = 0;
                 DoStep(m_loginData);
                 return new PassingDisposable(this);
             }
@@ -81,8 +82,6 @@ namespace Galradex.Login
             /// <param name="stepInput">Login step data.</param>
             void DoStep(IRequestInput stepInput)
             {
-                // m_stepIndex is never reset, so a second subscription after completion indexes
-                // past the array end.
                 var step = m_steps[m_stepIndex];
                 step.Init(stepInput);
                 // The handle is replaced on every step, so disposing cancels only the step

@@ -72,10 +72,10 @@ namespace Galradex.PlayFab.Login
 
           var obligatoryObserver = new ObligatoryObserver<ILoginStepResult>(observer);
           m_processResultStrategy.Process(m_input, result, obligatoryObserver);
-          // Process must call OnNext on the wrapper at least once before returning; calling it
-          // later from an async callback still raises this error, because the flag is checked
+          // Process must call OnNext or OnError on the wrapper before returning; calling it
+          // later from an async callback still raises this error, because the flags are checked
           // right after Process returns.
-          if (!obligatoryObserver.CalledOnNext)
+          if (!obligatoryObserver.CalledOnNext && !obligatoryObserver.CalledOnError)
             observer.OnError(new InvalidOperationException($"{m_processResultStrategy.GetType().Name} did not call OnNext on the passed observer"));
         }, error => ErrorHandler.Handle(error, observer));
       }, error => ErrorHandler.Handle(error, observer));
@@ -83,8 +83,8 @@ namespace Galradex.PlayFab.Login
 
 
     /// <summary>
-    /// Wraps an observer, passes every call through unchanged, and records whether OnNext was ever
-    /// called.
+    /// Wraps an observer, passes every call through unchanged, and records whether OnNext or
+    /// OnError was ever called.
     /// </summary>
     private class ObligatoryObserver<T> : IObserver<T>
     {
@@ -102,6 +102,7 @@ namespace Galradex.PlayFab.Login
 
       public void OnError(Exception error)
       {
+        CalledOnError = true;
         m_inner.OnError(error);
       }
 
@@ -112,6 +113,8 @@ namespace Galradex.PlayFab.Login
       }
 
       public bool CalledOnNext { get; private set; }
+
+      public bool CalledOnError { get; private set; }
     }
   }
 }

@@ -122,7 +122,7 @@ namespace PlayFab
                 result.Error = new ScriptExecutionError { Error = "CloudScriptNotFound", Message = "No function named " + request.FunctionName + " was found to execute" };
             else
             {
-                try { result.FunctionResult = JToken.FromObject(function(request.FunctionParameter)); }
+                try { var value = function(request.FunctionParameter); result.FunctionResult = value == null ? null : JToken.FromObject(value); }
                 catch (Exception e) { result.Error = new ScriptExecutionError { Error = "JavascriptException", Message = e.Message, StackTrace = e.StackTrace }; }
             }
             return result;

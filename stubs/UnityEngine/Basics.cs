@@ -57,6 +57,8 @@ namespace UnityEngine
 
         /// <summary>The host sets it; the example uses the repo root, as Unity's Assets folder.</summary>
         public static string dataPath { get; set; } = Directory.GetCurrentDirectory();
+        /// <summary>The host sets it, as the player's writable save folder; the example uses the repo root.</summary>
+        public static string persistentDataPath { get; set; } = Directory.GetCurrentDirectory();
         public static string absoluteURL { get; set; } = "";
         public static string productName { get; set; } = "Galradex";
         public static string version { get; set; } = "1.0";

@@ -19,7 +19,7 @@ namespace Utility.DevConsole.Commands
                 // The name column is the longest name plus 4. For example, with "help" as the
                 // longest, names are padded to 8 characters.
                 var nameLength = commands.Max(c => c.Name.Length) + 4;
-                Log(string.Join("\n", commands.Select(c => string.Format("{0}{1}", c.Name.ToUpper().PadRight(nameLength), c.Description)).ToArray()));
+                Log(string.Join("\n", commands.Select(c => string.Format("{0}{1}", c.Name.ToUpper().PadRight(nameLength), c.ShortDescription)).ToArray()));
                 return;
             }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using Galradex.Networking.Core;
 using Galradex.Networking.Error;
 using Galradex.Rx;
@@ -84,9 +85,9 @@ namespace Galradex.Networking.Retry
         /// </summary>
         public void ForceRetry()
         {
-            // If a retried request completes synchronously, its Remove changes m_actionsData
-            // during this loop, and the enumerator throws.
-            foreach (var retryData in m_actionsData)
+            // A copy is walked, because a retried request that completes synchronously removes
+            // its entry from m_actionsData.
+            foreach (var retryData in m_actionsData.ToArray())
             {
                 if (!retryData.Value.IsRetrying)
                 {
@@ -150,7 +151,7 @@ namespace Galradex.Networking.Retry
                 var anyInDelay = AnyActionInDelay();
                 var time = Time.realtimeSinceStartup;
 
-                foreach (var data in m_actionsData)
+                foreach (var data in m_actionsData.ToArray())
                 {
                     var action = data.Key;
                     var retryData = data.Value;

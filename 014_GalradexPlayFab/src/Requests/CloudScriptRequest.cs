@@ -131,7 +131,9 @@ namespace Galradex.PlayFab.Requests
 							LogLogs(res);
 						}
 
-						var funcResJson = res.FunctionResult.ToString();
+						// A function that returns nothing gives JSON null, which is reported below as
+						// a result that could not be deserialized.
+						var funcResJson = res.FunctionResult?.ToString() ?? "null";
 						var funcResult = CloudScriptRequestSettings.Serializer.Deserialize<T>(funcResJson);
 
 						// A null deserialize result is reported as an error instead of passing

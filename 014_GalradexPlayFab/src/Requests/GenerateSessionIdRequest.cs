@@ -33,8 +33,7 @@ namespace Galradex.PlayFab.Requests
 			// The flags passed to RequestWrapper are kept as they are.
 			request = new RequestWrapper<GenerateSessionIdRequestResult>(request, false, true, true);
 			request.Init(new CloudScriptRequestInput());
-			// Only OnNext is handled, so an error from the wrapped request does not reach this
-			// observer.
+			// An error from the wrapped request is passed on to this observer.
 			request.Subscribe(result =>
 			{
 				//HACK Set the SessionId here
@@ -42,7 +41,7 @@ namespace Galradex.PlayFab.Requests
 				Debug.Log($"SessionId set to: {SessionData.SessionId} ({result.SessionId})");
 				observer.OnNext(new SimpleRequestResult());
 				observer.OnCompleted();
-			});
+			}, observer.OnError);
 		}
 	}
 }

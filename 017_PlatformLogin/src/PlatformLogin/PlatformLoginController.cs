@@ -30,7 +30,7 @@ namespace PlatformLogin
             view = dependencyManager.Resolve<IPlatformLoginView>();
             loginProvider = dependencyManager.Resolve<IPlatformLoginProvider>();
 
-            dataPath = Application.dataPath + "/loginsave.bin";
+            dataPath = Application.persistentDataPath + "/loginsave.bin";
 
             view.Init(PasswordMock);
             view.LoginClicked += Login;

@@ -38,6 +38,7 @@ namespace Lansavia.Unity.CrossPromo
         private string playerId;
         private RestAPI restAPI;
         private CampaignInfo campaignInfo;
+        private CampaignInfo bannerCampaignInfo;
         private bool initialized = false;
         private bool shouldLaunchGame = false;
 
@@ -270,7 +271,7 @@ namespace Lansavia.Unity.CrossPromo
         }
 
         /// <summary>
-        /// Uses the campaign info loaded last, which GetBanner may have replaced.
+        /// Uses the campaign info that Record loaded, the one that brought the player here.
         /// </summary>
         private void LaunchOriginalGame() {
             Debug.Log("CrossPromo Launching original game!");
@@ -313,7 +314,7 @@ namespace Lansavia.Unity.CrossPromo
             {
                 if (response.code == 1) {
                     shouldLaunchGame = true;
-                    campaignInfo = response.data;
+                    bannerCampaignInfo = response.data;
                 } else {
                     shouldLaunchGame = false;
                 }
@@ -341,12 +342,12 @@ namespace Lansavia.Unity.CrossPromo
 
             // The campaign is stored before launching; if that call does not return 200, the game
             // is not launched.
-            StartCoroutine(restAPI.StoreCampaignInfo(campaignInfo, (RestApiResponse<CampaignInfo> response) =>
+            StartCoroutine(restAPI.StoreCampaignInfo(bannerCampaignInfo, (RestApiResponse<CampaignInfo> response) =>
             {
                 Debug.Log("CrossPromo Launching game!");
-                LaunchHelper.LaunchGame(campaignInfo.mobile_bundle, campaignInfo.mobile_url, campaignInfo.game_url, campaignInfo.target);
+                LaunchHelper.LaunchGame(bannerCampaignInfo.mobile_bundle, bannerCampaignInfo.mobile_url, bannerCampaignInfo.game_url, bannerCampaignInfo.target);
                 // Cleared so that a later click cannot use this campaign a second time.
-                campaignInfo = null;
+                bannerCampaignInfo = null;
             }));
         }
 

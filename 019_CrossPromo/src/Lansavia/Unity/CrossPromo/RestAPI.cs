@@ -71,6 +71,7 @@ namespace Lansavia.Unity.CrossPromo {
                     callback(response);
 
             }
+            www.Dispose();
         }
 
         /// <summary>
@@ -102,6 +103,7 @@ namespace Lansavia.Unity.CrossPromo {
                 if (callback != null)
                     callback(response);
             }
+            www.Dispose();
         }
 
         /// <summary>
@@ -132,6 +134,7 @@ namespace Lansavia.Unity.CrossPromo {
                         callback(response, texture);
                     });
             }
+            www.Dispose();
         }
 
         /// <summary>
@@ -152,6 +155,7 @@ namespace Lansavia.Unity.CrossPromo {
             {
                 callback(((DownloadHandlerTexture)imageRequest.downloadHandler).texture);
             }
+            imageRequest.Dispose();
         }
 
         /// <summary>
@@ -185,6 +189,7 @@ namespace Lansavia.Unity.CrossPromo {
                     callback(response);
 
             }
+            www.Dispose();
         }
 
         /// <summary>
@@ -209,6 +214,7 @@ namespace Lansavia.Unity.CrossPromo {
                 Debug.Log("CrossPromo GetCampaignInfo Response status: " + response.status + "\nText: " + www.downloadHandler.text);
                 callback(response);
             }
+            www.Dispose();
         }
 
         /// <summary>
@@ -244,6 +250,7 @@ namespace Lansavia.Unity.CrossPromo {
                     callback(response);
 
             }
+            www.Dispose();
         }
     }
     #endregion Class RestAPI

@@ -25,16 +25,15 @@ namespace Lansavia.Unity.CrossPromo {
             char[] assignChars = { '=' };
             for (var i = 0; i < querylist.Length; ++i)
             {
-                string[] data = querylist[i].Split(assignChars, System.StringSplitOptions.None);
+                string[] data = querylist[i].Split(assignChars, 2, System.StringSplitOptions.None);
                 if (data.Length >= 2)
                 {
-                    // Dictionary.Add throws on a repeated key, so a query that names a parameter
-                    // twice makes this method throw.
-                    dict.Add(UnityWebRequest.UnEscapeURL(data[0]), UnityWebRequest.UnEscapeURL(data[1]));
+                    // A parameter named twice keeps its last value.
+                    dict[UnityWebRequest.UnEscapeURL(data[0])] = UnityWebRequest.UnEscapeURL(data[1]);
                 }
                 else if (data.Length == 1)
                 {
-                    dict.Add(UnityWebRequest.UnEscapeURL(data[0]), "");
+                    dict[UnityWebRequest.UnEscapeURL(data[0])] = "";
                 }
             }
             return dict;
