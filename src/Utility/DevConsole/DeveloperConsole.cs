@@ -36,9 +36,9 @@ namespace Utility.DevConsole
 
                 // Windows line endings are normalised first so each line becomes its own console
                 // entry, indented by two spaces. For example, "a\r\nb" becomes "  a" and "  b".
-                string[] res = text.Replace("\r\n", "\n").Split(new char[] { '\n' }).Select(s => "  " + s).ToArray();
+                string[] lines = text.Replace("\r\n", "\n").Split(new char[] { '\n' }).Select(s => "  " + s).ToArray();
 
-                Instance.AddLines(color, res);
+                Instance.AddLines(color, lines);
             }
 
             protected static void Log(string message)
@@ -220,7 +220,7 @@ namespace Utility.DevConsole
                     // Reset scale and offsets so the console stretches over the new canvas instead
                     // of keeping the old parent's transform.
                     transform.SetParent(go.transform);
-                    transform.localScale = new Vector3(1, 1, 1);
+                    transform.localScale = Vector3.one;
                     GetComponent<RectTransform>().offsetMin = new Vector2(0f, 0f);
                     GetComponent<RectTransform>().offsetMax = new Vector2(0f, 0f);
                     DontDestroyOnLoad(transform.root.gameObject);
@@ -299,7 +299,7 @@ namespace Utility.DevConsole
             {
                 // Focus is grabbed only when nothing is selected or the selection is inside the
                 // console. This way typing into other UI fields is not hijacked.
-                if (!selection || selection.transform.IsChildOf(this.transform))
+                if (!selection || selection.transform.IsChildOf(transform))
                 {
                     _Input.ActivateInputField();
 
@@ -517,14 +517,14 @@ namespace Utility.DevConsole
                 txt.transform.SetParent(_ScrollView.content);
                 txt.gameObject.SetActive(true);
                 txt.rectTransform.localScale = Vector3.one;
-                txt.name = string.Format("Line");
+                txt.name = "Line";
             }
 
             txt.color = color;
             txt.text = text;
             _Lines.Enqueue(txt);
 
-            // Since LayoutFitter is used on template object hiding it does not
+            // Since ContentSizeFitter is used on template object hiding it does not
             // pose a problem of resizing the parent group
 
             txt.gameObject.SetActive(true);
@@ -640,18 +640,18 @@ namespace Utility.DevConsole
             // validate command and extract params
 
             string[] parts = cmd.Trim().Split(new char[] { ' ' }).Where(s => !String.IsNullOrEmpty(s)).ToArray();
-            string[] params_ = parts.Skip(1).ToArray();
+            string[] args = parts.Skip(1).ToArray();
 
             // Name lookup ignores case, matching FindCommand and HasCommand.
             ICommand command = __RegisteredCommands.FirstOrDefault(c => c.Name.Equals(parts[0], StringComparison.InvariantCultureIgnoreCase));
             if (command != null)
             {
-                if (command.ValidateArguments(params_))
+                if (command.ValidateArguments(args))
                 {
                     // The command is echoed in CommandColor only when its arguments validate, and
                     // before it runs, so its own output appears beneath it.
                     AddLine(_FontSettings.CommandColor, cmd);
-                    command.Execute(params_);
+                    command.Execute(args);
                 }
                 else
                 {
@@ -839,16 +839,14 @@ namespace Utility.DevConsole
             result.Add("");
             result.Add("<color=#" + ColorUtility.ToHtmlStringRGB(_FontSettings.NormalColor) + ">CODES</color>");
 
-            List<string> lines = new List<string>(result);
-
             // One line per registered command listing its name and short description, in
             // registration order.
-            foreach (var section in __RegisteredCommands)
+            foreach (var command in __RegisteredCommands)
             {
-                lines.Add("    ] <color=#" + ColorUtility.ToHtmlStringRGB(_FontSettings.NormalColor) + ">" + section.Name + "</color>    <color=#" + ColorUtility.ToHtmlStringRGB(_FontSettings.ResponseColor) + ">: " + section.ShortDescription + "</color> ");
+                result.Add("    ] <color=#" + ColorUtility.ToHtmlStringRGB(_FontSettings.NormalColor) + ">" + command.Name + "</color>    <color=#" + ColorUtility.ToHtmlStringRGB(_FontSettings.ResponseColor) + ">: " + command.ShortDescription + "</color> ");
             }
 
-            AddLines(Color.white, lines.ToArray());
+            AddLines(Color.white, result.ToArray());
         }
     }
 }

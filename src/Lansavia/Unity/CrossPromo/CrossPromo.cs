@@ -103,17 +103,17 @@ namespace Lansavia.Unity.CrossPromo
 
             // The banner is a RawImage rather than a Button, so clicks come through an
             // EventTrigger entry added at runtime.
-            var evt = new EventTrigger.Entry();
-            evt.eventID = EventTriggerType.PointerClick;
-            evt.callback = new EventTrigger.TriggerEvent();
-            evt.callback.AddListener(OnBannerClick);
-            banner.GetComponent<EventTrigger>().triggers.Add(evt);
+            var bannerClick = new EventTrigger.Entry();
+            bannerClick.eventID = EventTriggerType.PointerClick;
+            bannerClick.callback = new EventTrigger.TriggerEvent();
+            bannerClick.callback.AddListener(OnBannerClick);
+            banner.GetComponent<EventTrigger>().triggers.Add(bannerClick);
 
-            var evt2 = new EventTrigger.Entry();
-            evt2.eventID = EventTriggerType.PointerClick;
-            evt2.callback = new EventTrigger.TriggerEvent();
-            evt2.callback.AddListener(OnTaskArchievedBannerClick);
-            archieveTaskBanner.GetComponent<EventTrigger>().triggers.Add(evt2);
+            var taskBannerClick = new EventTrigger.Entry();
+            taskBannerClick.eventID = EventTriggerType.PointerClick;
+            taskBannerClick.callback = new EventTrigger.TriggerEvent();
+            taskBannerClick.callback.AddListener(OnTaskArchievedBannerClick);
+            archieveTaskBanner.GetComponent<EventTrigger>().triggers.Add(taskBannerClick);
 
             if (initializeOnStartup) {
                 Initialize();
@@ -177,7 +177,7 @@ namespace Lansavia.Unity.CrossPromo
                         ShowReminder(mission);
                     }
                 }
-                    ShowBannerModal();
+                ShowBannerModal();
             });
         }
 

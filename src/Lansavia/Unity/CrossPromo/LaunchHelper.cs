@@ -14,13 +14,13 @@ namespace Lansavia.Unity.CrossPromo {
         public static void LaunchGame(string androidBundle, string androidApkUrl, string browserUrl, string target = "_blank")
         {
             AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-            AndroidJavaObject o = (AndroidJavaObject)unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
-            AndroidJavaObject packageManager = o.Call<AndroidJavaObject>("getPackageManager");
+            AndroidJavaObject currentActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
+            AndroidJavaObject packageManager = currentActivity.Call<AndroidJavaObject>("getPackageManager");
             AndroidJavaObject launchIntent = null;
             try
             {
                 launchIntent = packageManager.Call<AndroidJavaObject>("getLaunchIntentForPackage", androidBundle);
-                o.Call("startActivity",launchIntent);
+                currentActivity.Call("startActivity",launchIntent);
             }
             catch (Exception)
             {
