@@ -46,7 +46,7 @@ public sealed class DependencyManager
         }
         else
         {
-            throw new ArgumentNullException($"SystemImplementation can't be null. Verify call stack and check if the instance is created properly.");
+            throw new ArgumentNullException("SystemImplementation can't be null. Verify call stack and check if the instance is created properly.");
         }
     }
 

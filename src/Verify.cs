@@ -43,7 +43,7 @@ public static class Verify<T>
         Validate(() => expected.Equals(actual), delegate { }, msg, sourceFilePath);
     }
 
-    static void Validate(Func<bool> verifyCallback, UnityAction assert, string errorMsg, string callerName = "")
+    static void Validate(Func<bool> verifyCallback, UnityAction assert, string errorMsg, string sourceFilePath = "")
     {
         var exceptionType = typeof(T);
 

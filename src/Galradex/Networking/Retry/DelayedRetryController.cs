@@ -87,14 +87,14 @@ namespace Galradex.Networking.Retry
         {
             // A copy is walked, because a retried request that completes synchronously removes
             // its entry from m_actionsData.
-            foreach (var retryData in m_actionsData.ToArray())
+            foreach (var data in m_actionsData.ToArray())
             {
-                if (!retryData.Value.IsRetrying)
+                if (!data.Value.IsRetrying)
                 {
-                    retryData.Value.IncreaseDelayOnFailure = false;
-                    retryData.Value.IsRetrying = true;
-                    retryData.Value.DelayEnd = 0f;
-                    retryData.Key.Invoke();
+                    data.Value.IncreaseDelayOnFailure = false;
+                    data.Value.IsRetrying = true;
+                    data.Value.DelayEnd = 0f;
+                    data.Key.Invoke();
                 }
             }
 
@@ -141,7 +141,7 @@ namespace Galradex.Networking.Retry
             }
         }
 
-        private IEnumerator DoRetryLoop(IObserver<object> m)
+        private IEnumerator DoRetryLoop(IObserver<object> observer)
         {
             while (true)
             {

@@ -19,7 +19,7 @@ namespace Galradex.Networking.UI
 
 		bool m_retryButtonEnabled;
 
-		Galradex.Networking.Retry.IRetryController m_retryController;
+		IRetryController m_retryController;
 
 		IMultiSessionController m_multiSessionCtrl;
 		
@@ -27,7 +27,7 @@ namespace Galradex.Networking.UI
 		{
 			if (m_subscribeConnectionLost)
 			{
-				m_retryController = DependencyManager.Instance.Resolve<Galradex.Networking.Retry.IRetryController>();
+				m_retryController = DependencyManager.Instance.Resolve<IRetryController>();
 
 				m_retryController.ConnectionLost += Show;
 				m_retryController.ConnectionRestored += Hide;
