@@ -106,8 +106,7 @@ public class RijndaelEncryptedFile
 
         for (int i = 0; i < key.Length; i++)
         {
-            byte val = (byte)((keyBase[i % keyBase.Length] ^ keyScramblerBytes[i % keyScramblerBytes.Length]) & 0xFF);
-            key[i] = val;
+            key[i] = (byte)((keyBase[i % keyBase.Length] ^ keyScramblerBytes[i % keyScramblerBytes.Length]) & 0xFF);
         }
 
         return key;

@@ -15,7 +15,7 @@ public class UploadTitleDataPanel : MonoBehaviour
         public string KeyLive;
     }
 
-    string KeysPath;
+    string m_keysPath;
 
     [SerializeField] string m_titleIdDev;
     [SerializeField] string m_titleIdStable;
@@ -48,18 +48,18 @@ public class UploadTitleDataPanel : MonoBehaviour
         m_buttons = m_panelButtons.transform.Find("Buttons").GetComponent<CanvasGroup>();
 
         // The key file sits inside the project's Assets folder, next to the scripts.
-        KeysPath = Application.dataPath + "/keys.dat";
+        m_keysPath = Application.dataPath + "/keys.dat";
     }
 
     private void Start()
     {
-        if (File.Exists(KeysPath))
+        if (File.Exists(m_keysPath))
         {
             try
             {
-                using (FileStream data = new FileStream(KeysPath, FileMode.Open))
+                using (FileStream fileStream = new FileStream(m_keysPath, FileMode.Open))
                 {
-                    BinaryReader reader = new BinaryReader(data);
+                    BinaryReader reader = new BinaryReader(fileStream);
                     // The three strings are read in the order SaveKeys writes them (dev, stable,
                     // live); each is length-prefixed by BinaryWriter, so a truncated file throws
                     // and lands in the catch below.
@@ -87,7 +87,7 @@ public class UploadTitleDataPanel : MonoBehaviour
             {
                 // Any read failure discards the stored keys, so a partly written file is never
                 // used.
-                File.Delete(KeysPath);
+                File.Delete(m_keysPath);
                 m_panelKeys.SetActive(true);
                 m_panelButtons.SetActive(false);
             }
@@ -114,8 +114,8 @@ public class UploadTitleDataPanel : MonoBehaviour
         KeysData data = new KeysData() { KeyDev = m_keyDev, KeyStable = m_keyStable, KeyLive = m_keyLive };
         // FileMode.Create truncates an existing file, so the old keys are replaced, not appended
         // to.
-        FileStream flowdata = new FileStream(KeysPath, FileMode.Create);
-        BinaryWriter writer = new BinaryWriter(flowdata);
+        FileStream fileStream = new FileStream(m_keysPath, FileMode.Create);
+        BinaryWriter writer = new BinaryWriter(fileStream);
         writer.Write(data.KeyDev);
         writer.Write(data.KeyStable);
         writer.Write(data.KeyLive);

@@ -20,7 +20,7 @@ namespace PlatformLogin
         private IPlatformLoginView          view;
         private IPlatformLoginProvider      loginProvider;
 
-        private string                  dataPath;
+        private string                  savePath;
 
         public event UnityAction<string> LoggedIn;
 
@@ -30,7 +30,7 @@ namespace PlatformLogin
             view = dependencyManager.Resolve<IPlatformLoginView>();
             loginProvider = dependencyManager.Resolve<IPlatformLoginProvider>();
 
-            dataPath = Application.persistentDataPath + "/loginsave.bin";
+            savePath = Application.persistentDataPath + "/loginsave.bin";
 
             view.Init(PasswordMock);
             view.LoginClicked += Login;
@@ -86,7 +86,7 @@ namespace PlatformLogin
                 {
                     Debug.LogError(ex.Message);
                     autologin = false;
-                    RijndaelEncryptedFile.Delete(dataPath);
+                    RijndaelEncryptedFile.Delete(savePath);
                 }
 
                 if (autologin)
@@ -119,7 +119,7 @@ namespace PlatformLogin
 
         public void ForgetCredentials()
         {
-            RijndaelEncryptedFile.Delete(dataPath);
+            RijndaelEncryptedFile.Delete(savePath);
         }
 
         private void NotifyLoggedIn(IPlatformLoginResult result)
@@ -162,15 +162,15 @@ namespace PlatformLogin
             HandleError(sender, errType);
         }
 
-        private bool ValidateCredentials(IPlatformLoginView provider)
+        private bool ValidateCredentials(IPlatformLoginView sender)
         {
-            return !string.IsNullOrEmpty(provider.Login) && !string.IsNullOrEmpty(provider.Password);
+            return !string.IsNullOrEmpty(sender.Login) && !string.IsNullOrEmpty(sender.Password);
         }
 
         private RijndaelEncryptedFile CreateSaveSystem()
         {
             string keyScrambler = SystemInfo.deviceUniqueIdentifier;
-            return new RijndaelEncryptedFile(dataPath, keyScrambler);
+            return new RijndaelEncryptedFile(savePath, keyScrambler);
         }
     }
 }

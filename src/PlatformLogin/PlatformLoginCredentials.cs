@@ -27,17 +27,17 @@ namespace PlatformLogin
                 throw new ArgumentException("str must not be Null or Empty.");
             }
     
-            string[] strs = str.Split(_separators, StringSplitOptions.RemoveEmptyEntries);
+            string[] parts = str.Split(_separators, StringSplitOptions.RemoveEmptyEntries);
 
-            if (strs.Length != 2)
+            if (parts.Length != 2)
             {
                 throw new ArgumentException($"str must consist of two parts separated by {_separator}");
             }
 
             return new PlatformLoginCredentials
             {
-                login = strs[0],
-                autologinToken = strs[1],
+                login = parts[0],
+                autologinToken = parts[1],
             };
         }
     }

@@ -57,7 +57,7 @@ namespace Galradex.Login
                 m_stepIndex = 0;
             }
 
-            #region Implementation of IObservable<out ILoginResult>
+            #region Implementation of IObservable<out ILoginStepResult>
 
             /// <inheritdoc cref="IObservable{T}"/>
             public IDisposable Subscribe(IObserver<ILoginStepResult> observer)

@@ -12,7 +12,7 @@ namespace Galradex.Login
         /// Steps get no result processor; their result passes unchanged to the next step or the
         /// subscriber.
         /// </summary>
-        protected LoginStepBase() : base((IResultProcessor)null)
+        protected LoginStepBase() : base(null)
         {
         }
     }

@@ -48,7 +48,7 @@ namespace Galradex.Lansavia.Core {
         public String LangCode { get; set; }
         public UserGrade Grade { get; set; }
         /// <summary>
-        /// Read-only, and nothing shown sets m_userType, so it stays null unless set through
+        /// Read-only; nothing in this class sets m_userType, so it stays null unless set through
         /// serialization.
         /// </summary>
         public String UserType { get { return this.m_userType; } }

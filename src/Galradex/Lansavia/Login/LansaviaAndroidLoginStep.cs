@@ -29,7 +29,7 @@ namespace Galradex.Lansavia.Login
 
 			// Runs the SDK start as a coroutine so the profile request only starts after it
 			// completes.
-			IEnumerator WaitForEditorLogin (IObserver<object> obs) {
+			IEnumerator InitializeSdk (IObserver<object> obs) {
 
 				SdkPlugin.Initialize();
 
@@ -48,7 +48,7 @@ namespace Galradex.Lansavia.Login
 				}
 			};
 
-			ObservableFactory.FromCoroutine<object>(WaitForEditorLogin)
+			ObservableFactory.FromCoroutine<object>(InitializeSdk)
 				.Subscribe(() =>
 				{
 					try
@@ -57,7 +57,7 @@ namespace Galradex.Lansavia.Login
 							CoroutineHost.Instance,
 							OnSuccess, queryParams);
 					}
-					catch (System.Exception e)
+					catch (Exception e)
 					{
 						m_observer.OnError(e);
 					}

@@ -43,7 +43,7 @@ namespace Galradex.PlayFab.Analytics
 
 			// This client event object is built but never sent; only the Events API request below
 			// is sent.
-			var clientResult = new WriteClientPlayerEventRequest()
+			var clientEventRequest = new WriteClientPlayerEventRequest()
 			{
 				Body = arg.Body,
 				EventName = arg.EventName
@@ -61,7 +61,7 @@ namespace Galradex.PlayFab.Analytics
 			};
 
 			// Each call sends a batch of exactly one event under the "custom.analytics" namespace.
-			var result = new WriteEventsRequest()
+			var request = new WriteEventsRequest()
 			{
 				Events = new List<EventContents>() {
 					new EventContents() {
@@ -73,7 +73,7 @@ namespace Galradex.PlayFab.Analytics
 				}
 			};
 
-			PlayFabEventsAPI.WriteTelemetryEvents(result,
+			PlayFabEventsAPI.WriteTelemetryEvents(request,
 				_ =>
 				{
 					observer.OnNext(new SimpleRequestResult());

@@ -61,10 +61,10 @@ namespace Galradex.PlayFab.Login
         PlayFabClientAPI.GetPlayerCombinedInfo(new GetPlayerCombinedInfoRequest
         {
           InfoRequestParameters = m_getInfoParams
-        }, getTDResult =>
+        }, combinedInfoResult =>
         {
           if (cancelToken.IsCancellationRequested) { observer.OnError(new OperationCanceledException(cancelToken)); return; }
-          result.InfoResultPayload = getTDResult.InfoResultPayload;
+          result.InfoResultPayload = combinedInfoResult.InfoResultPayload;
 
 					// When the payload has no account info, the first-login date falls back to a
 					// default DateTimeOffset rather than leaving the previous value.

@@ -48,9 +48,9 @@ namespace Galradex.PlayFab.Requests
 
 		public override IRequestBase<T> Init(IRequestInput input)
 		{
-			var request = (CloudScriptRequestInput)input;
-			request.SessionId = SessionData.SessionId;
-			m_input = request;
+			var cloudScriptInput = (CloudScriptRequestInput)input;
+			cloudScriptInput.SessionId = SessionData.SessionId;
+			m_input = cloudScriptInput;
 			return this;
 		}
 
@@ -120,8 +120,8 @@ namespace Galradex.PlayFab.Requests
 					if (res.Error != null)
 					{
 						Debug.LogError(CloudScriptRequestSettings.Serializer.Serialize(res.Error));
-						var error2 = ConvertError(res);
-						observer.OnError(new Core.PlayFabException(error2));
+						var playFabError = ConvertError(res);
+						observer.OnError(new Core.PlayFabException(playFabError));
 					}
 					else
 					{
@@ -144,7 +144,7 @@ namespace Galradex.PlayFab.Requests
 						}
 						
 						if (CloudScriptRequestSettings.EnableDebugLogs)
-							Debug.Log(m_functionName + " result" + ":\n" + funcResJson);
+							Debug.Log(m_functionName + " result:\n" + funcResJson);
 
 						// A nonzero ErrorCode takes priority over MultiSessionDetected.
 						if (funcResult.ErrorCode != 0)
@@ -195,18 +195,18 @@ namespace Galradex.PlayFab.Requests
 			if (res.Logs != null && res.Logs.Count > 0)
 			{
 				var builder = new StringBuilder();
-				var error = false;
+				var hasError = false;
 				builder.AppendLine(res.FunctionName + " Cloud Script logs:");
 				foreach (var log in res.Logs)
 				{
 					// One "Error" entry is enough to log the whole block as an error.
-					error |= log.Level == "Error";
+					hasError |= log.Level == "Error";
 					builder.Append(log.Level);
 					builder.Append(": ");
 					builder.AppendLine(log.Message);
 				}
 				var message = builder.ToString();
-				if (error)
+				if (hasError)
 					Debug.LogError(message);
 				else
 					Debug.Log(message);

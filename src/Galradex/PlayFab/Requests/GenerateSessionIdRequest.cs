@@ -30,7 +30,7 @@ namespace Galradex.PlayFab.Requests
 		protected override void SubscribeCore(IObserver<SimpleRequestResult> observer, CancellationToken cancelToken)
 		{
 			IRequestBase<GenerateSessionIdRequestResult> request = new CloudScriptRequest<GenerateSessionIdRequestResult>("GenerateSessionId");
-			// The flags passed to RequestWrapper are kept as they are.
+			// No UI block; fade and default error handling stay on.
 			request = new RequestWrapper<GenerateSessionIdRequestResult>(request, false, true, true);
 			request.Init(new CloudScriptRequestInput());
 			// An error from the wrapped request is passed on to this observer.

@@ -4,8 +4,8 @@ using System;
 using Galradex.Networking.Error;
 using PlayFab;
 using UnityEngine;
-using PlayFabDateTimeResult = PlayFab.ClientModels.GetTimeResult;
-using PlayFabDateTimeParams = PlayFab.ClientModels.GetTimeRequest;
+using PlayFabGetTimeResult = PlayFab.ClientModels.GetTimeResult;
+using PlayFabGetTimeRequest = PlayFab.ClientModels.GetTimeRequest;
 using System.Threading;
 using Galradex.PlayFab.Core;
 
@@ -38,7 +38,7 @@ namespace Galradex.PlayFab.Requests
 
 		protected override void SubscribeCore(IObserver<GetTimeRequestResult> observer, CancellationToken cancelToken)
 		{
-			var arg = new PlayFabDateTimeParams();
+			var arg = new PlayFabGetTimeRequest();
 
 			var prevTime = UnityEngine.Time.realtimeSinceStartup;
 			PlayFabClientAPI.GetTime(arg, 
